@@ -2,6 +2,21 @@ using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace PelveTor.Models
 {
+    public class EventItem
+    {
+        public string Id { get; set; } = string.Empty;
+        public string Title { get; set; } = string.Empty;
+        public System.DateTime Date { get; set; }
+        public EventType Type { get; set; }
+        public RepeatType Repeat { get; set; }
+    }
+
+    public class CountdownInfo
+    {
+        public int Days { get; set; }
+        public bool IsExpired { get; set; }
+    }
+
     public enum EventType
     {
         Birthday,

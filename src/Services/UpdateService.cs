@@ -169,7 +169,7 @@ namespace PelveTor.Services
                     var totalBytes = response.Content.Headers.ContentLength ?? 0;
                     var downloadedBytes = 0L;
                     
-                    using (var stream = await response.Content.ReadAsStreamAsync(cancellationToken))
+                    using (var stream = await response.Content.ReadAsStreamAsync())
                     using (var fileStream = new FileStream(downloadPath, FileMode.Create, FileAccess.Write, FileShare.None))
                     {
                         var buffer = new byte[8192];
