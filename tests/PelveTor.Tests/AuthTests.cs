@@ -15,9 +15,9 @@ public class AuthTests
 
     private AuthViewModel NewViewModel(AuthService auth) => new(auth, _storage, _config);
 
-    internal static async Task<AuthService> RegisterAndSignInAsync(string password = "Passw0rd!")
+    internal static async Task<AuthService> RegisterAndSignInAsync(IApiService api, string password = "Passw0rd!")
     {
-        var auth = new AuthService(new ApiService(new ConfigService()));
+        var auth = new AuthService(api);
         var email = $"{Guid.NewGuid():N}@example.com";
         Assert.True(await auth.RegisterAsync("tester", email, password));
         await auth.LoginAsync(email, password);
@@ -68,7 +68,7 @@ public class AuthTests
     [Fact]
     public async Task WrongPasswordShowsServerMessage()
     {
-        var auth = await RegisterAndSignInAsync();
+        var auth = await RegisterAndSignInAsync(new ApiService(_config));
         var vm = NewViewModel(new AuthService(new ApiService(_config)));
         vm.Email = auth.CurrentUser!.Email;
         vm.Password = "wrong-password";
