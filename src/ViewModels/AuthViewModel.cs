@@ -3,8 +3,6 @@ using CommunityToolkit.Mvvm.Input;
 using PelveTor.Services;
 using Serilog;
 using System;
-using System.Collections.Generic;
-using System.ComponentModel;
 using System.Diagnostics;
 using System.Linq;
 using System.Net.Http;
@@ -13,7 +11,7 @@ using System.Threading.Tasks;
 
 namespace PelveTor.ViewModels;
 
-public partial class AuthViewModel : ObservableObject
+public partial class AuthViewModel : FieldValidationViewModel
 {
     private static readonly Regex EmailRegex = new(@"^[^@\s]+@[^@\s]+\.[^@\s]+$");
     private static readonly string[] ValidatedProperties = { nameof(Username), nameof(Email), nameof(Password), nameof(ConfirmPassword), nameof(IsLoginMode) };
@@ -27,7 +25,6 @@ public partial class AuthViewModel : ObservableObject
     private readonly ISecureStorageService _secureStorage;
     private readonly IConfigService _configService;
     private readonly ILogger _logger = Log.ForContext<AuthViewModel>();
-    private readonly HashSet<string> _touchedFields = new();
 
     [ObservableProperty]
     [NotifyPropertyChangedFor(nameof(IsRegisterMode), nameof(Title), nameof(Subtitle))]
@@ -49,6 +46,7 @@ public partial class AuthViewModel : ObservableObject
     private string? _errorMessage;
 
     public AuthViewModel(IAuthService authService, ISecureStorageService secureStorage, IConfigService configService)
+        : base(ValidatedProperties, ErrorProperties)
     {
         _authService = authService;
         _secureStorage = secureStorage;
@@ -79,10 +77,10 @@ public partial class AuthViewModel : ObservableObject
 
     public string? ConfirmPasswordError => IsRegisterMode && ConfirmPassword != Password ? "两次输入的密码不一致" : null;
 
-    public bool HasUsernameError => _touchedFields.Contains(nameof(Username)) && UsernameError != null;
-    public bool HasEmailError => _touchedFields.Contains(nameof(Email)) && EmailError != null;
-    public bool HasPasswordError => _touchedFields.Contains(nameof(Password)) && PasswordError != null;
-    public bool HasConfirmPasswordError => _touchedFields.Contains(nameof(ConfirmPassword)) && ConfirmPasswordError != null;
+    public bool HasUsernameError => TouchedFields.Contains(nameof(Username)) && UsernameError != null;
+    public bool HasEmailError => TouchedFields.Contains(nameof(Email)) && EmailError != null;
+    public bool HasPasswordError => TouchedFields.Contains(nameof(Password)) && PasswordError != null;
+    public bool HasConfirmPasswordError => TouchedFields.Contains(nameof(ConfirmPassword)) && ConfirmPasswordError != null;
 
     /// <summary>
     /// 密码强度 0-5：长度 8 位、12 位，大小写字母、数字、符号各加一分
@@ -103,30 +101,10 @@ public partial class AuthViewModel : ObservableObject
         }
     }
 
-    protected override void OnPropertyChanged(PropertyChangedEventArgs e)
-    {
-        base.OnPropertyChanged(e);
-        if (ValidatedProperties.Contains(e.PropertyName))
-            RefreshErrors();
-    }
-
-    private void RefreshErrors()
-    {
-        foreach (var name in ErrorProperties)
-            OnPropertyChanged(name);
-    }
-
-    [RelayCommand]
-    private void TouchField(string field)
-    {
-        _touchedFields.Add(field);
-        RefreshErrors();
-    }
-
     [RelayCommand]
     private void ToggleMode()
     {
-        _touchedFields.Clear();
+        TouchedFields.Clear();
         ErrorMessage = null;
         IsLoginMode = !IsLoginMode;
     }
@@ -134,7 +112,7 @@ public partial class AuthViewModel : ObservableObject
     [RelayCommand]
     private async Task SubmitAsync()
     {
-        _touchedFields.UnionWith(new[] { nameof(Username), nameof(Email), nameof(Password), nameof(ConfirmPassword) });
+        TouchedFields.UnionWith(new[] { nameof(Username), nameof(Email), nameof(Password), nameof(ConfirmPassword) });
         RefreshErrors();
         if ((UsernameError ?? EmailError ?? PasswordError ?? ConfirmPasswordError) != null)
             return;
@@ -152,7 +130,7 @@ public partial class AuthViewModel : ObservableObject
             else
             {
                 await _authService.RegisterAsync(Username.Trim(), email, Password);
-                _touchedFields.Clear();
+                TouchedFields.Clear();
                 Password = ConfirmPassword = string.Empty;
                 IsLoginMode = true;
             }
@@ -177,7 +155,7 @@ public partial class AuthViewModel : ObservableObject
     private void ClearSavedCredentials()
     {
         _secureStorage.ClearCredentials();
-        _touchedFields.Clear();
+        TouchedFields.Clear();
         Email = Password = string.Empty;
         RememberMe = false;
     }

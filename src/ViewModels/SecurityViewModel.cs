@@ -5,13 +5,11 @@ using PelveTor.Services;
 using Serilog;
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Linq;
 using System.Threading.Tasks;
 
 namespace PelveTor.ViewModels;
 
-public partial class SecurityViewModel : ObservableObject
+public partial class SecurityViewModel : FieldValidationViewModel
 {
     private static readonly string[] ValidatedProperties = { nameof(CurrentPassword), nameof(NewPassword), nameof(ConfirmPassword) };
     private static readonly string[] ErrorProperties =
@@ -23,7 +21,6 @@ public partial class SecurityViewModel : ObservableObject
     private readonly IAuthService _authService;
     private readonly IApiService _apiService;
     private readonly ILogger _logger = Log.ForContext<SecurityViewModel>();
-    private readonly HashSet<string> _touchedFields = new();
 
     [ObservableProperty] private string? _selectedPresetAvatar;
     [ObservableProperty] private bool _isUploading;
@@ -44,6 +41,7 @@ public partial class SecurityViewModel : ObservableObject
     private string? _passwordMessage;
 
     public SecurityViewModel(IAuthService authService, IApiService apiService)
+        : base(ValidatedProperties, ErrorProperties)
     {
         _authService = authService;
         _apiService = apiService;
@@ -65,29 +63,9 @@ public partial class SecurityViewModel : ObservableObject
 
     public string? ConfirmPasswordError => ConfirmPassword != NewPassword ? "两次输入的密码不一致" : null;
 
-    public bool ShowCurrentPasswordError => _touchedFields.Contains(nameof(CurrentPassword)) && CurrentPasswordError != null;
-    public bool ShowNewPasswordError => _touchedFields.Contains(nameof(NewPassword)) && NewPasswordError != null;
-    public bool ShowConfirmPasswordError => _touchedFields.Contains(nameof(ConfirmPassword)) && ConfirmPasswordError != null;
-
-    protected override void OnPropertyChanged(PropertyChangedEventArgs e)
-    {
-        base.OnPropertyChanged(e);
-        if (ValidatedProperties.Contains(e.PropertyName))
-            RefreshErrors();
-    }
-
-    private void RefreshErrors()
-    {
-        foreach (var name in ErrorProperties)
-            OnPropertyChanged(name);
-    }
-
-    [RelayCommand]
-    private void TouchField(string field)
-    {
-        _touchedFields.Add(field);
-        RefreshErrors();
-    }
+    public bool ShowCurrentPasswordError => TouchedFields.Contains(nameof(CurrentPassword)) && CurrentPasswordError != null;
+    public bool ShowNewPasswordError => TouchedFields.Contains(nameof(NewPassword)) && NewPasswordError != null;
+    public bool ShowConfirmPasswordError => TouchedFields.Contains(nameof(ConfirmPassword)) && ConfirmPasswordError != null;
 
     [RelayCommand]
     private void SelectPresetAvatar(string path) => SelectedPresetAvatar = path;
@@ -133,7 +111,7 @@ public partial class SecurityViewModel : ObservableObject
     [RelayCommand]
     private async Task ChangePasswordAsync()
     {
-        _touchedFields.UnionWith(ValidatedProperties);
+        TouchedFields.UnionWith(ValidatedProperties);
         RefreshErrors();
         if ((CurrentPasswordError ?? NewPasswordError ?? ConfirmPasswordError) != null)
             return;
@@ -143,7 +121,7 @@ public partial class SecurityViewModel : ObservableObject
         PasswordMessage = message;
         if (success)
         {
-            _touchedFields.Clear();
+            TouchedFields.Clear();
             CurrentPassword = NewPassword = ConfirmPassword = string.Empty;
         }
     }
