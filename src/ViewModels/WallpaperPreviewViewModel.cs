@@ -12,6 +12,7 @@ public class WallpaperPreviewViewModel : ObservableObject
     private readonly string? _localFilePath;
     private readonly IConfigService _configService;
 
+    public Wallpaper Wallpaper => _wallpaper;
     public string WallpaperName => _wallpaper.Name;
     public string Resolution => _wallpaper.Resolution;
     public string Category => _wallpaper.Category;

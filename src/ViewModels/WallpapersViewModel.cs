@@ -3,7 +3,6 @@ using CommunityToolkit.Mvvm.Input;
 using PelveTor.Models;
 using PelveTor.Services;
 using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Threading.Tasks;
@@ -14,7 +13,6 @@ public partial class WallpapersViewModel : ObservableObject
 {
     private readonly IWallpaperService _wallpaperService;
     private readonly IConfigService _configService;
-    private readonly Dictionary<WallpaperPreviewViewModel, Wallpaper> _wallpapers = new();
 
     [ObservableProperty] private string _statusText = string.Empty;
 
@@ -37,7 +35,6 @@ public partial class WallpapersViewModel : ObservableObject
         StatusText = "正在加载壁纸...";
         var response = await _wallpaperService.GetWallpapersAsync();
         Wallpapers.Clear();
-        _wallpapers.Clear();
         if (response == null)
         {
             StatusText = "壁纸加载失败";
@@ -51,14 +48,13 @@ public partial class WallpapersViewModel : ObservableObject
     private async Task AddPreviewAsync(Wallpaper wallpaper, int index)
     {
         var preview = new WallpaperPreviewViewModel(wallpaper, await _wallpaperService.GetLocalWallpaperPath(wallpaper.Id), _configService);
-        _wallpapers[preview] = wallpaper;
         Wallpapers.Insert(index, preview);
     }
 
     [RelayCommand]
     private async Task DownloadAsync(WallpaperPreviewViewModel preview)
     {
-        var wallpaper = _wallpapers[preview];
+        var wallpaper = preview.Wallpaper;
         var savePath = Path.Combine(WallpaperService.LocalFolder, wallpaper.Id + Path.GetExtension(wallpaper.FileUrl));
         var download = new DownloadProgressViewModel(_wallpaperService, wallpaper, savePath);
         download.SetWallpaperRequested += _ => _ = _wallpaperService.SetWallpaperAsync(wallpaper);
@@ -67,7 +63,6 @@ public partial class WallpapersViewModel : ObservableObject
         if (download.IsCompleted && Wallpapers.IndexOf(preview) is var index and >= 0)
         {
             Wallpapers.RemoveAt(index);
-            _wallpapers.Remove(preview);
             await AddPreviewAsync(wallpaper, index);
         }
     }
