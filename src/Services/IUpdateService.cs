@@ -27,7 +27,7 @@ namespace PelveTor.Services
         /// 安装更新
         /// </summary>
         /// <param name="updatePath">更新文件路径</param>
-        void ApplyUpdateAsync(string updatePath);
+        void ApplyUpdate(string updatePath);
 
         /// <summary>
         /// 获取当前版本

@@ -207,7 +207,7 @@ namespace PelveTor.Services
         /// <summary>
         /// 应用更新
         /// </summary>
-        public void ApplyUpdateAsync(string updatePath)
+        public void ApplyUpdate(string updatePath)
         {
             try
             {

@@ -115,7 +115,7 @@ public partial class SettingsViewModel : ObservableObject
         }
         try
         {
-            _updateService.ApplyUpdateAsync(_downloadedFile);
+            _updateService.ApplyUpdate(_downloadedFile);
         }
         catch (Exception ex)
         {
