@@ -25,7 +25,7 @@ namespace PelveTor.Services
         Task<bool> CheckPurchaseStatusAsync(Wallpaper wallpaper);
         
         // 本地壁纸库相关
-        Task<string?> GetLocalWallpaperPath(string wallpaperId);
+        Task<string?> GetLocalWallpaperPathAsync(string wallpaperId);
         Task<List<string>> GetLocalWallpapersAsync();
         Task<bool> DeleteLocalWallpaperAsync(string wallpaperId);
         

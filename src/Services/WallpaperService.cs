@@ -132,7 +132,7 @@ namespace PelveTor.Services
             }
         }
 
-        public Task<string?> GetLocalWallpaperPath(string wallpaperId) =>
+        public Task<string?> GetLocalWallpaperPathAsync(string wallpaperId) =>
             Task.FromResult(Directory.Exists(LocalFolder)
                 ? Directory.GetFiles(LocalFolder, wallpaperId + ".*").FirstOrDefault()
                 : null);
@@ -142,7 +142,7 @@ namespace PelveTor.Services
 
         public async Task<bool> DeleteLocalWallpaperAsync(string wallpaperId)
         {
-            var path = await GetLocalWallpaperPath(wallpaperId);
+            var path = await GetLocalWallpaperPathAsync(wallpaperId);
             if (path == null)
                 return false;
             File.Delete(path);
@@ -151,7 +151,7 @@ namespace PelveTor.Services
 
         public async Task<bool> SetWallpaperAsync(Wallpaper wallpaper)
         {
-            var path = await GetLocalWallpaperPath(wallpaper.Id);
+            var path = await GetLocalWallpaperPathAsync(wallpaper.Id);
             if (path == null)
                 return false;
             var settings = GetSettings();

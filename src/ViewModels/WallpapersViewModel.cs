@@ -47,7 +47,7 @@ public partial class WallpapersViewModel : ObservableObject
 
     private async Task AddPreviewAsync(Wallpaper wallpaper, int index)
     {
-        var preview = new WallpaperPreviewViewModel(wallpaper, await _wallpaperService.GetLocalWallpaperPath(wallpaper.Id), _configService);
+        var preview = new WallpaperPreviewViewModel(wallpaper, await _wallpaperService.GetLocalWallpaperPathAsync(wallpaper.Id), _configService);
         Wallpapers.Insert(index, preview);
     }
 

@@ -37,7 +37,7 @@ public class WallpaperTests
         await page.DownloadCommand.ExecuteAsync(page.Wallpapers[0]);
         Assert.True(download!.IsCompleted);
         Assert.True(SpinWait.SpinUntil(() => download.Progress == 100, 2000));
-        var local = await _service.GetLocalWallpaperPath("aurora");
+        var local = await _service.GetLocalWallpaperPathAsync("aurora");
         Assert.Equal(Path.Combine(WallpaperService.LocalFolder, "aurora.png"), local);
         Assert.Equal(local, page.Wallpapers[0].PreviewUrl);
         Assert.True(page.Wallpapers[0].IsImage);
@@ -58,7 +58,7 @@ public class WallpaperTests
         await download.StartDownloadAsync();
         Assert.True(download.HasError);
         Assert.False(download.IsCompleted || download.IsDownloading);
-        Assert.Null(await _service.GetLocalWallpaperPath("missing"));
+        Assert.Null(await _service.GetLocalWallpaperPathAsync("missing"));
         Assert.False(await _service.SetWallpaperAsync(wallpaper));
     }
 }
