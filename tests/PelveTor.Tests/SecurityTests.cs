@@ -24,8 +24,9 @@ public class SecurityTests
 
         var file = Path.GetTempFileName();
         File.WriteAllBytes(file, new byte[100_000]);
+        var full = ProgressReports.ReachesFull(vm, nameof(vm.UploadProgress), () => vm.UploadProgress);
         await vm.UploadAvatarCommand.ExecuteAsync(file);
-        Assert.True(SpinWait.SpinUntil(() => vm.UploadProgress == 100, 2000));
+        Assert.True(SpinWait.SpinUntil(full, 2000));
         Assert.False(vm.IsUploading);
         Assert.StartsWith("http://127.0.0.1:", vm.CurrentAvatarPath);
         var served = await api.GetHttpClient().GetByteArrayAsync(vm.CurrentAvatarPath);

@@ -1,5 +1,6 @@
 using PelveTor.Services;
 using System;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -46,6 +47,20 @@ public sealed class StandInServer : IDisposable
     public string Url { get; }
 
     public void Dispose() => _process.Kill();
+}
+
+/// <summary>
+/// Without a UI thread, progress reports run on the thread pool and may arrive out of order,
+/// so the tests wait until one of them set the progress to 100 rather than for it to stay there.
+/// </summary>
+public static class ProgressReports
+{
+    public static Func<bool> ReachesFull(INotifyPropertyChanged source, string property, Func<double> read)
+    {
+        var reached = false;
+        source.PropertyChanged += (_, e) => reached |= e.PropertyName == property && read() == 100;
+        return () => reached;
+    }
 }
 
 [CollectionDefinition("server")]

@@ -47,9 +47,10 @@ public class UpdateTests
         var file = Path.Combine(Path.GetTempPath(), "PelveTor", "Updates", "PelveTor-Setup-1.1.0.0.exe");
         File.Delete(file);
 
+        var full = ProgressReports.ReachesFull(vm, nameof(vm.DownloadProgress), () => vm.DownloadProgress);
         await vm.DownloadUpdateCommand.ExecuteAsync(null);
         Assert.Equal("下载完成，可以安装更新", vm.UpdateStatus);
-        Assert.True(SpinWait.SpinUntil(() => vm.DownloadProgress == 100, 2000));
+        Assert.True(SpinWait.SpinUntil(full, 2000));
         Assert.Equal(2 * 1024 * 1024, new FileInfo(file).Length);
 
         var download = vm.DownloadUpdateCommand.ExecuteAsync(null);

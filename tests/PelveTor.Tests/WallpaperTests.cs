@@ -1,6 +1,7 @@
 using PelveTor.Models;
 using PelveTor.Services;
 using PelveTor.ViewModels;
+using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -33,10 +34,11 @@ public class WallpaperTests
         Assert.Equal(remote, page.Wallpapers[0].PreviewUrl);
 
         DownloadProgressViewModel? download = null;
-        page.DownloadRequested += d => download = d;
+        Func<bool>? full = null;
+        page.DownloadRequested += d => full = ProgressReports.ReachesFull(download = d, nameof(d.Progress), () => d.Progress);
         await page.DownloadCommand.ExecuteAsync(page.Wallpapers[0]);
         Assert.True(download!.IsCompleted);
-        Assert.True(SpinWait.SpinUntil(() => download.Progress == 100, 2000));
+        Assert.True(SpinWait.SpinUntil(full!, 2000));
         var local = await _service.GetLocalWallpaperPathAsync("aurora");
         Assert.Equal(Path.Combine(WallpaperService.LocalFolder, "aurora.png"), local);
         Assert.Equal(local, page.Wallpapers[0].PreviewUrl);
